@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class ScreenNeverSleep : MonoBehaviour
+{
+    private void Start()
+    {
+        Screen.sleepTimeout = SleepTimeout.NeverSleep;
+    }
+}

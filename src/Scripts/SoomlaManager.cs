@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class SoomlaManager : MonoBehaviour
+{
+    private void Start()
+    {
+        AN_SoomlaGrow.Init();
+    }
+}
