@@ -1,0 +1,6 @@
+[System.Serializable]
+public class Chapter
+{
+    public int totalLevelCount;
+    public int acquiredRuneCount;
+}

@@ -1,0 +1,6 @@
+[System.Serializable]
+public class Status
+{
+    public int currentCoin;
+    public int selectedWeaponIndex;
+}
