@@ -1,15 +1,16 @@
 // Stand-in for Unity's UI package: the state the scripts set on their widgets, nothing drawn.
 namespace UnityEngine.UI
 {
+    // Text and Image are white until a script colours them, as in Unity.
     public class Text : Component
     {
         public string text;
-        public Color color;
+        public Color color = new Color(1f, 1f, 1f, 1f);
     }
 
     public class Image : Component
     {
-        public Color color;
+        public Color color = new Color(1f, 1f, 1f, 1f);
         public Sprite sprite;
     }
 
