@@ -61,10 +61,7 @@ public class RuneManager : MonoBehaviour
 
         acquiredRune++;
 
-        string acquiredRuneStr = acquiredRune.ToString();
-        string totalRuneStr = totalRune.ToString();
-
-        runeCountText.text = "<color=#43D9F1FF>" + acquiredRuneStr + "</color>/" + totalRuneStr;
+        runeCountText.text = "<color=#43D9F1FF>" + acquiredRune + "</color>/" + totalRune;
 
         Skill acquiredSkill = null;
         foreach (Skill skill in DataManager.skillDic.Values)
@@ -85,14 +82,11 @@ public class RuneManager : MonoBehaviour
             SkillManager.SetSkillIcon(skillIcon, acquiredSkill);
 
             Color skillColor = SkillManager.getSkillColor(acquiredSkill.type);
-            string stringKey = "Skill Unlocked";
-            string skillUnlockedText = PrefsLoader.GetStringByLanguage(stringKey);
+            string skillUnlockedText = PrefsLoader.GetStringByLanguage("Skill Unlocked");
             skillUnlockedText = skillUnlockedText.Replace("Dash", "<color=#" + ColorUtility.ToHtmlStringRGBA(skillColor) + ">" + acquiredSkill.name + "</color>");
             inGameUI.transform.Find("Rune Panel/Get Skill/Text").GetComponent<Text>().text = skillUnlockedText;
 
-            stringKey = "Skill Equip Help";
-            string skillEquipHelpText = PrefsLoader.GetStringByLanguage(stringKey);
-            inGameUI.transform.Find("Rune Panel/Get Skill/Info Text").GetComponent<Text>().text = skillEquipHelpText;
+            inGameUI.transform.Find("Rune Panel/Get Skill/Info Text").GetComponent<Text>().text = PrefsLoader.GetStringByLanguage("Skill Equip Help");
 
             inGameUI.transform.Find("Rune Panel/Until Skill").gameObject.SetActive(false);
             inGameUI.transform.Find("Rune Panel/Collected All").gameObject.SetActive(false);
@@ -124,8 +118,7 @@ public class RuneManager : MonoBehaviour
                 int untilCount = untilSkill.unlockRuneCount - acquiredRune;
 
                 Color skillColor = SkillManager.getSkillColor(untilSkill.type);
-                string stringKey = "Rune Count Until Skill";
-                string countUntilText = PrefsLoader.GetStringByLanguage(stringKey);
+                string countUntilText = PrefsLoader.GetStringByLanguage("Rune Count Until Skill");
                 countUntilText = countUntilText.Replace("Dash", "<color=#" + ColorUtility.ToHtmlStringRGBA(skillColor) + ">" + untilSkill.name + "</color>");
                 countUntilText = countUntilText.Replace("!n!", untilCount.ToString());
                 inGameUI.transform.Find("Rune Panel/Until Skill/Text").GetComponent<Text>().text = countUntilText;
