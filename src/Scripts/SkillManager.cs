@@ -90,8 +90,7 @@ public class SkillManager : MonoBehaviour
 
         inGameUIFSM.SendEvent("Preview Loading");
 
-        string levelTitle = "Skill Preview";
-        inGameUIFSM.transform.Find("Loading Panel/Panel/Chapter Txt").GetComponent<Text>().text = levelTitle;
+        inGameUIFSM.transform.Find("Loading Panel/Panel/Chapter Txt").GetComponent<Text>().text = "Skill Preview";
 
         Image loadingBGImage = inGameUIFSM.transform.Find("Loading Panel/Panel/BG").GetComponent<Image>();
         PlayMakerFSM loadingBGFSM = inGameUIFSM.transform.Find("Loading Panel/Panel/BG").GetComponent<PlayMakerFSM>();
