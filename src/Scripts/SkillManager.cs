@@ -278,16 +278,16 @@ public class SkillManager : MonoBehaviour
 
         if(skillIndex == -2)
         {
-            int firstUnlockedSkillIndex = 0;
+            int lastUnlockedSkillIndex = 0;
             foreach (Skill skill in DataManager.skillDic.Values)
             {
                 if(!skill.isLocked && skill.index != -2)
                 {
-                    firstUnlockedSkillIndex = skill.index;
+                    lastUnlockedSkillIndex = skill.index;
                 }
             }
 
-            skillIndex = firstUnlockedSkillIndex;
+            skillIndex = lastUnlockedSkillIndex;
             skillDetailFSM.FsmVariables.GetFsmInt("Skill Index").Value = skillIndex;
         }
 
